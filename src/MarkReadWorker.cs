@@ -1,9 +1,6 @@
-using PELDEBEX.Client.Control;
 using PELDEBEX.Client.Framework;
 using PELDEBEX.Client.Framework.Recording.Action.EventArgs;
-using PELDEBEX.Client.Framework.Recording.Action.Method;
 using PELDEBEX.Library.BaseTreeList;
-using PELDEBEX.Library.FormLibrary.Config;
 using PELDEBEX.ServerCluster.Common;
 
 namespace PELDEBEX.Client.Recording.LogPanel
@@ -22,7 +19,7 @@ namespace PELDEBEX.Client.Recording.LogPanel
             // before the worker runs.
             m_treeList = treeList;
             // Tags marked entries as recording items.
-            m_itemType = ItemType.RECORDING;
+            m_itemType = ItemType.Recording;
         }
 
         #endregion

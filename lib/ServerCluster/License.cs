@@ -1,0 +1,6 @@
+namespace PELDEBEX.ServerCluster.License
+{
+	public enum ClientFeatureType { Comment }
+
+	public enum Permission { AllowDeleteItems }
+}
