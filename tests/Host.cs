@@ -145,6 +145,7 @@ namespace PELDEBEX.Tests
 		public static void OnModal<T>(Action<T> act) where T : Form
 		{
 			var timer = new System.Windows.Forms.Timer { Interval = 20 };
+			m_timers.Add(timer);
 			timer.Tick += delegate
 			{
 				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
@@ -155,8 +156,12 @@ namespace PELDEBEX.Tests
 			timer.Start();
 		}
 
+		private static readonly List<System.Windows.Forms.Timer> m_timers = new List<System.Windows.Forms.Timer>();
+
 		public void Dispose()
 		{
+			m_timers.ForEach(t => t.Dispose());
+			m_timers.Clear();
 			ModuleInfoCollection.DefaultModule.RemoveSupportedEvent("Default.EventKeys.UnreadCount", OnCount);
 			Form.Dispose();
 			Directory.Delete(Dir, true);

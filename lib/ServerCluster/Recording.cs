@@ -5,6 +5,7 @@ namespace PELDEBEX.ServerCluster.Recording
 {
 	public enum RecordingType { Recording, PhoneCall, Voicemail }
 
+	[Serializable]
 	public class Recording
 	{
 		public Recording() { }

@@ -158,6 +158,7 @@ namespace PELDEBEX.Client.Framework.Recording.Action.EventArgs
 	/// <summary>
 	/// A recording as the signed-in user has it: the list's row item and the bus's event args.
 	/// </summary>
+	[Serializable]
 	public class NewRecordingEventArgs : System.EventArgs, ITreeListItem
 	{
 		public NewRecordingEventArgs(Recording recording, ItemDirection direction, bool isKnown, bool isRead, DateTime timestamp)
@@ -209,11 +210,13 @@ namespace PELDEBEX.Client.Framework.Recording.Action.EventArgs
 
 namespace PELDEBEX.Client.Framework.Recording.Action.DragItems
 {
+	using System;
 	using PELDEBEX.Client.Framework.Recording.Action.EventArgs;
 
 	/// <summary>
 	/// Recordings copied or dragged out of a module.
 	/// </summary>
+	[Serializable]
 	public class RecordingDragItem
 	{
 		public RecordingDragItem(string moduleName, NewRecordingEventArgs[] items)
