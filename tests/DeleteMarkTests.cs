@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using PELDEBEX.Client.Framework;
 using PELDEBEX.Client.Framework.Default.EventArgs;
@@ -16,12 +15,6 @@ namespace PELDEBEX.Tests
 {
 	public class DeleteMarkTests
 	{
-		private static void Key(Host host, Keys key)
-		{
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(host.Panel.TreeList, new object[] { new KeyEventArgs(key) });
-			Host.Pump(() => false, 50);
-		}
-
 		private static int OnServer(Host host)
 		{
 			return host.Server.ReadAll(Client.Global.Global.LoginUserId, DateTime.MinValue).Count;
@@ -55,7 +48,7 @@ namespace PELDEBEX.Tests
 			using (var host = new Host("bob", extra: bobs))
 			{
 				host.Select(1);
-				Key(host, Keys.Delete);
+				host.Key(Keys.Delete);
 				Assert.Single(host.Subjects());
 			}
 			using (var host = new Host())
@@ -63,7 +56,7 @@ namespace PELDEBEX.Tests
 				bool asked = false;
 				Host.OnModal<frmMessageBox>(f => { asked = true; f.Close(); });
 				host.Select(1);
-				Key(host, Keys.Delete);
+				host.Key(Keys.Delete);
 				Assert.False(asked);
 				Assert.Equal(3, host.Subjects().Count);
 				Assert.Equal(4, OnServer(host));

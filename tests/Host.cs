@@ -122,6 +122,12 @@ namespace PELDEBEX.Tests
 			return strips.SelectMany(s => s.Items.OfType<ToolStripItem>()).FirstOrDefault(i => i.Text == caption);
 		}
 
+		public void Key(Keys key)
+		{
+			typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Panel.TreeList, new object[] { new KeyEventArgs(key) });
+			Pump(() => false, 50);
+		}
+
 		public void Click(string caption)
 		{
 			Item(caption).PerformClick();

@@ -11,14 +11,14 @@ namespace PELDEBEX.Tests
 	public class PlayCopyTests
 	{
 		[Fact]
-		public void PlayOfAnUnreadableRecordingShowsOpenFailed()
+		public void EnterPlaysAndAnUnreadableRecordingShowsOpenFailed()
 		{
 			using (var host = new Host())
 			{
 				string caption = null;
 				Host.OnModal<frmMessageBox>(f => { caption = f.Text; f.Close(); });
 				host.Select(5);
-				host.Click("&Play");
+				host.Key(Keys.Enter);
 				Assert.Equal("Open failed", caption);
 			}
 		}
