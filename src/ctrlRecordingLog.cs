@@ -374,8 +374,8 @@ namespace PELDEBEX.Client.Recording.LogPanel
         }
 
         /// <summary>
-        /// Marks the item when the viewer starts playing. Nothing happens unless the URL played is
-        /// the focused recording's file; a different file or no focus changes nothing.
+        /// Marks the item as read when the viewer starts playing. Nothing happens unless the URL played
+        /// is the focused recording's file; a different file or no focus changes nothing.
         /// </summary>
         private EventArgs OnMediaPlaying(string key, object sender, EventArgs e)
         {
@@ -389,7 +389,7 @@ namespace PELDEBEX.Client.Recording.LogPanel
 
                 NewRecordingEventArgs recording = (NewRecordingEventArgs)m_lvwList.FocusedNode.Tag;
                 if (recording.BinaryFilePath == args.Url)
-                    MarkReadUnread(false);
+                    MarkReadUnread(true);
             }
             finally
             {

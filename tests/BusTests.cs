@@ -99,20 +99,23 @@ namespace PELDEBEX.Tests
 		}
 
 		[Fact]
-		public void PlayingTheFocusedFileInTheViewerChangesItsReadState()
+		public void PlayingTheFocusedFileInTheViewerMarksItRead()
 		{
 			using (var host = new Host())
 			{
-				host.Select(1);
-				var args = host.Panel.TreeList.FindArgs(Host.Id(1));
-				args.BinaryFilePath = "/tmp/1.wav";
+				host.Select(2);
+				var args = host.Panel.TreeList.FindArgs(Host.Id(2));
+				args.BinaryFilePath = "/tmp/2.wav";
 				ModuleInfoCollection.InstanceOf()["Main.PreviewPanel.Modules.ctrlPreview"].RaiseEvent("Main.PreviewPanel.EventKeys.PreviewPanelCreated", null, new ShowTabPageEventArgs(TabPage.Recording));
 				var viewer = ModuleInfoCollection.InstanceOf()[Host.Viewer];
 				viewer.RaiseEvent("Recording.Viewer.EventKeys.MediaPlaying", null, new MediaPlayingArgs("/tmp/other.wav"));
-				Assert.True(args.IsRead);
-				viewer.RaiseEvent("Recording.Viewer.EventKeys.MediaPlaying", null, new MediaPlayingArgs("/tmp/1.wav"));
 				Assert.False(args.IsRead);
-				Assert.Equal(3, host.Unread);
+				Assert.Equal(2, host.Unread);
+				viewer.RaiseEvent("Recording.Viewer.EventKeys.MediaPlaying", null, new MediaPlayingArgs("/tmp/2.wav"));
+				Host.Pump(() => host.Unread == 1);
+				Assert.True(args.IsRead);
+				Assert.Equal(1, host.Unread);
+				Assert.True(host.Server.ItemNewDB.Read(Client.Global.Global.LoginUserId, ItemType.Recording, new Guid(Host.Id(2))).IsRead);
 			}
 		}
 
