@@ -48,12 +48,14 @@ namespace PELDEBEX.Client.Recording.LogPanel
 			// so the file opens in the program registered for its extension.
 			foreach (var obj in param)
 			{
-				var p = new Process();
-				var startInfo = new ProcessStartInfo {FileName = obj.BinaryFilePath};
-				p.StartInfo = startInfo;
-				// UseShellExecute must be true to open a document file rather than an executable.
-				p.StartInfo.UseShellExecute = true;
-				p.Start();
+				using (var p = new Process())
+				{
+					var startInfo = new ProcessStartInfo {FileName = obj.BinaryFilePath};
+					p.StartInfo = startInfo;
+					// UseShellExecute must be true to open a document file rather than an executable.
+					p.StartInfo.UseShellExecute = true;
+					p.Start();
+				}
 			}
 			return base._RunAfter(param);
 		}

@@ -448,6 +448,7 @@ namespace PELDEBEX.Client.Recording.LogPanel
             ShowTabPageEventArgs args = (ShowTabPageEventArgs)e;
             if (args.Type != PELDEBEX.Client.Framework.Main.NewItemPanel.TabPage.Recording) return null;
 
+            Events.RemoveSupportedEvent("Recording.Viewer.Modules.ctrlRecordingViewer", "Recording.Viewer.EventKeys.MediaPlaying", OnMediaPlaying);
             Events.AddSupportedEvent("Recording.Viewer.Modules.ctrlRecordingViewer", "Recording.Viewer.EventKeys.MediaPlaying", OnMediaPlaying);
 
             m_lvwList_AsyncFocusedArgsChanged(this, null);
@@ -1079,12 +1080,13 @@ namespace PELDEBEX.Client.Recording.LogPanel
         #region Module unload
 
         /// <summary>
-        /// Must mirror RegisterHandlers key for key, or this control keeps receiving bus events
-        /// after unload.
+        /// Must mirror RegisterHandlers key for key, and OnPanelCreated's viewer subscription, or this
+        /// control keeps receiving bus events after unload.
         /// </summary>
         protected override void DisposeModule()
         {
             Events.RemoveSupportedEvent("Main.PreviewPanel.Modules.ctrlPreview", "Main.PreviewPanel.EventKeys.PreviewPanelCreated", OnPanelCreated);
+            Events.RemoveSupportedEvent("Recording.Viewer.Modules.ctrlRecordingViewer", "Recording.Viewer.EventKeys.MediaPlaying", OnMediaPlaying);
 
             ModuleInfoCollection.DefaultModule.RemoveSupportedEvent("Recording.Action.EventKeys.NewRecording", OnNewRecording);
             ModuleInfoCollection.DefaultModule.RemoveSupportedEvent("Default.EventKeys.ConnectionStatus", OnConnectionStatus);
