@@ -24,8 +24,7 @@ namespace PELDEBEX.Client.Recording.LogPanel
 		/// </summary>
 		protected override NewRecordingEventArgs Update(NewRecordingEventArgs args, ItemNew itemNew)
 		{
-			var item = m_itemDB.Update(args.Recording, itemNew);
-			args.Recording = item;
+			args.Recording = m_itemDB.Update(args.Recording, itemNew);
 			return args;
 		}
 

@@ -40,14 +40,12 @@ namespace PELDEBEX.Client.Recording.LogPanel
 		/// </summary>
 		public NewRecordingEventArgs GetArgs(RecordingUser item)
 		{
-			var args = new NewRecordingEventArgs(
+			return new NewRecordingEventArgs(
 				new ServerCluster.Recording.Recording(item),
 				item.ItemNewDirection,
 				item.ItemNewIsKnown,
 				item.ItemNewIsRead,
 				item.ItemNewTimestamp);
-
-			return args;
 		}
 
 	}

@@ -50,8 +50,7 @@ namespace PELDEBEX.Client.Recording.LogPanel
 			{
 				using (var p = new Process())
 				{
-					var startInfo = new ProcessStartInfo {FileName = obj.BinaryFilePath};
-					p.StartInfo = startInfo;
+					p.StartInfo = new ProcessStartInfo {FileName = obj.BinaryFilePath};
 					// UseShellExecute must be true to open a document file rather than an executable.
 					p.StartInfo.UseShellExecute = true;
 					p.Start();
