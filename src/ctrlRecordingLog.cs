@@ -240,7 +240,7 @@ namespace PELDEBEX.Client.Recording.LogPanel
             }
             catch (Exception ex)
             {
-                m_logger.Error((string.Format("Failed to load '{0}' list!", ItemType.Recording.ToString().ToLower())), ex);
+                m_logger.Error(string.Format("Failed to load '{0}' list!", ItemType.Recording.ToString().ToLower()), ex);
                 PELDEBEXMessageBox.Show(string.Format("Failed to load '{0}' list!\r\n{1}", ItemType.Recording.ToString().ToLower(), ex));
             }
         }
@@ -263,7 +263,7 @@ namespace PELDEBEX.Client.Recording.LogPanel
             }
             catch (Exception ex)
             {
-                m_logger.Error((string.Format("Failed to load '{0}' list!", ItemType.Recording.ToString().ToLower())), ex);
+                m_logger.Error(string.Format("Failed to load '{0}' list!", ItemType.Recording.ToString().ToLower()), ex);
                 PELDEBEXMessageBox.Show(string.Format("Failed to load '{0}' list!\r\n{1}", ItemType.Recording.ToString().ToLower(), ex));
             }
         }
@@ -294,7 +294,7 @@ namespace PELDEBEX.Client.Recording.LogPanel
             row["EndTime"] = log.Recording.EndTime.ToLocalTime();
             // Duration is treated as whole seconds. For example, 125 becomes a TimeSpan of 2 min 5
             // s before formatting.
-            row["Duration"] = Format.formatDuration(new TimeSpan(0, 0, (Convert.ToInt32(log.Recording.Duration))));
+            row["Duration"] = Format.formatDuration(new TimeSpan(0, 0, Convert.ToInt32(log.Recording.Duration)));
 
             return true;
         }
@@ -543,7 +543,7 @@ namespace PELDEBEX.Client.Recording.LogPanel
             }
             catch (Exception ex)
             {
-                m_logger.Error((string.Format("Failed to reload '{0}' list!", ItemType.Recording.ToString().ToLower())), ex);
+                m_logger.Error(string.Format("Failed to reload '{0}' list!", ItemType.Recording.ToString().ToLower()), ex);
                 PELDEBEXMessageBox.Show(string.Format("Failed to reload '{0}' list!\r\n{1}", ItemType.Recording.ToString().ToLower(), ex));
             }
             finally
